@@ -18,7 +18,7 @@ namespace BaseCommandObject
     /// composite and exposes them through IList, and hands UI work to the main thread through
     /// events.
     /// </summary>
-    public abstract class BaseCommandObj : ParamObject, ICommandInterface, IList
+    public abstract class BaseCommandObj : ParamObject, ICommandInterface, ICreateAble, IList
     {
         #region Protected Members
         [PersistOnly()]
@@ -373,6 +373,14 @@ namespace BaseCommandObject
         /// (works same way as ICloneable).
         /// </summary>
         public abstract ICommandInterface CreateNewObject();
+
+        /// <summary>
+        /// Lets BaseCommandUtils create a command from the instance its plug-in manager keeps.
+        /// </summary>
+        object ICreateAble.Clone()
+        {
+            return CreateNewObject();
+        }
         #endregion
 
         #region Declare Result

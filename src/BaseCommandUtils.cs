@@ -82,6 +82,9 @@ namespace BaseCommandObject
                     // This should throw an exception and check the resource, but that sends the system
                     // into an endless lookup trap, so we have to just put a fixed message instead!
                     string ErrorMessage = Properties.Resources.ERR_CMD_CREATE;
+
+                    // We don't have to change this, just report it.
+                    Logging.LogException();
                 }
                 else
                 {
