@@ -526,7 +526,7 @@ namespace BaseCommandObject
             // The solution is to not allow it if the command is disabled, but set especial
             // flags if the reason is security.
             // The Run flags return if the command is allowed or not.
-            if (m_AllowedBySecurityServer || (Mode != RunModes.RUN_NORMAL))
+            if (m_AllowedBySecurityServer || (Mode == RunModes.RUN_DETERMINE_IF_ALLOWED))
             {
                 // Can't run if the operation is not valid for the current context.
                 if (OperationValidForCurrentContext(AppContext) == false)
@@ -536,9 +536,9 @@ namespace BaseCommandObject
             }
             else
             {
-                // Access denied is reported only in RUN_NORMAL. Every other mode ignores the
-                // security result and checks only the context. This lets the menu code tell a
-                // permission problem apart from a wrong context.
+                // Access denied is reported in every mode but RUN_DETERMINE_IF_ALLOWED. That menu
+                // query ignores the security result and checks only the context. This lets the
+                // menu code tell a permission problem apart from a wrong context.
                 State = EnabledState.COMMAND_ACCESS_DENIED;
             }
 

@@ -50,16 +50,16 @@ namespace BaseCommandObject.Tests
         }
 
         [Fact]
-        public void AccessDeniedOnlyInNormalModeWhileOtherModesCheckContext()
+        public void AccessDeniedInEveryModeButTheMenuQueryWhichChecksContext()
         {
             TestCommand Command = new TestCommand();
             TestContext Context = new TestContext();
             Context.Flags = 0;
 
             Assert.False(Command.Run(RunModes.RUN_NORMAL, Context));
+            Assert.False(Command.Run(RunModes.RUN_TEST, Context));
             Assert.Equal(0, Command.Runs);
-            Assert.Equal(EnabledState.COMMAND_ACCESS_DENIED, Command.IsCommandAllowed(RunModes.RUN_NORMAL, Context));
-            Assert.Equal(EnabledState.COMMAND_ENABLED, Command.IsCommandAllowed(RunModes.RUN_TEST, Context));
+            Assert.Equal(EnabledState.COMMAND_ACCESS_DENIED, Command.IsCommandAllowed(RunModes.RUN_SEQUENCE, Context));
             Command.ValidContext = false;
             Assert.Equal(EnabledState.COMMAND_DISABLED, Command.IsCommandAllowed(RunModes.RUN_DETERMINE_IF_ALLOWED, Context));
             Assert.False(Command.Run(RunModes.RUN_SEQUENCE, Context));
