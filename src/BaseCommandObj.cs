@@ -315,10 +315,7 @@ namespace BaseCommandObject
                 return;
             }
 
-            if (Component != null)
-            {
-                CopyMemberVars(Component);
-            }
+            CopyMemberVars(Component);
         }
 
        
@@ -439,7 +436,6 @@ namespace BaseCommandObject
                 {
                     // Not a Macro Command so do normal processing.
                     if (AppContext != null && AppContext.SecurityHelper != null
-                        && AppContext.SecurityHelper != null
                         && (AppContext.SecurityHelper is INorleriaSecurity))
                     {
                         INorleriaSecurity NorleriaSecurity = AppContext.SecurityHelper as INorleriaSecurity;
