@@ -65,7 +65,7 @@ namespace BaseCommandObject
         #endregion
 
         #region Private Members
-        private Guid m_ResultGuid = CommandInterfaces.ResultIDFactory.CreateNullGuid();
+        private Guid m_ResultGuid = ResultIDFactory.CreateNullGuid();
 
         /// <summary>
         /// Determining Security status like whether a command is allowed to execute
@@ -407,7 +407,7 @@ namespace BaseCommandObject
        
 
         #region Methods form Run and related
-        #region Mode Constants
+        #region Events
         /// <summary>
         /// Invoked by a thread reacting to this command invoking UpdateOutput
         /// </summary>
@@ -957,11 +957,11 @@ namespace BaseCommandObject
                 {
                     if (RunTimeContainer.Controls != null)
                     {
-                        foreach (Control RequiredControl2 in RunTimeContainer.Controls)
+                        foreach (Control ChildControl in RunTimeContainer.Controls)
                         {
-                            if (RequiredControl2.Name.Equals(ControlName))
+                            if (ChildControl.Name.Equals(ControlName))
                             {
-                                RequiredControl = RequiredControl2;
+                                RequiredControl = ChildControl;
                                 break;
                             }
                         }
