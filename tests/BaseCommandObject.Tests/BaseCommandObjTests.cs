@@ -10,7 +10,7 @@ using Xunit;
 namespace BaseCommandObject.Tests
 {
     /// <summary>
-    /// Jobs 3 to 8: copying, running, holding sub-commands, results, UI hand-off and controls.
+    /// Copying, running, holding sub-commands, results, UI hand-off and controls.
     /// </summary>
     public class BaseCommandObjTests
     {

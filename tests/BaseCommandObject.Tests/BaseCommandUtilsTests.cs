@@ -6,7 +6,7 @@ using Xunit;
 namespace BaseCommandObject.Tests
 {
     /// <summary>
-    /// Jobs 1 and 2: loading commands from COMMAND elements and saving them again.
+    /// Loading commands from COMMAND elements and saving them again.
     /// </summary>
     public class BaseCommandUtilsTests
     {
